@@ -1,0 +1,4 @@
+namespace Belravan.Dashboard.Searcher.AutoUpdate
+{
+	public delegate void UpdateFoundEventHandler(object sender, UpdateFoundEventArgs e);
+}

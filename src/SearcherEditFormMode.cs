@@ -1,0 +1,8 @@
+namespace Belravan.Dashboard.Searcher
+{
+	public enum SearcherEditFormMode
+	{
+		New,
+		Edit
+	}
+}
