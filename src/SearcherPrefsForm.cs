@@ -2,8 +2,8 @@ using System;
 using System.Windows.Forms;
 using System.Collections;
 using System.Drawing;
-using QuaviLor.Dashboard.Components;
-using QuaviLor.Dashboard.Configuration;
+using STOPNetwork.Dashboard.Components;
+using STOPNetwork.Dashboard.Configuration;
 
 namespace Belravan.Dashboard.Searcher
 {

@@ -2,6 +2,8 @@ using System;
 
 namespace Belravan.Dashboard.Searcher.AutoUpdate
 {
+    public delegate void DownloadCompletedEventHandler(object sender, DownloadCompletedEventArgs e);
+
     public class DownloadCompletedEventArgs : EventArgs
     {
         private Exception error;
