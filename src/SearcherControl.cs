@@ -173,7 +173,7 @@ namespace Belravan.Dashboard.Searcher
             if (this.pcPrefs.AllowUpdates == true)
             {
                 UpdateChecker updater = new UpdateChecker();
-                updater.UpdateLocation = new Uri("http://updates.example/searcher/update.txt");
+                updater.UpdateLocation = new Uri(Environment.GetEnvironmentVariable("SEARCHER_UPDATE_LOCATION") ?? "http://updates.example/searcher/update.txt");
                 updater.UpdateFound += new UpdateFoundEventHandler(this.Updater_UpdateFound);
                 updater.CheckForUpdates();
             }

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Belravan.Dashboard.Searcher;
+using Belravan.Dashboard.Searcher.AutoUpdate;
 using STOPNetwork.Dashboard;
 using STOPNetwork.Dashboard.Components.Controls;
 using Xunit;
@@ -179,6 +180,38 @@ namespace Belravan.Dashboard.Searcher.Tests
             Answer(() => component = Open(), Click("Cancel"));
             Assert.Equal(8, Find<ComboBox>(component).Items.Count);
             Close(component);
+        }
+
+        [Fact]
+        public void Update_ANewerVersionAsks_AndYesWritesItsFiles()
+        {
+            string target = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            MemoryStream data = new MemoryStream();
+            new UpdateData(new[] { new UpdateFile(new byte[] { 1, 2, 3 }, "%SEARCHER_TEST_TARGET%") }).Save(data);
+            Environment.SetEnvironmentVariable("SEARCHER_TEST_TARGET", target);
+            using (WebServer server = new WebServer())
+            {
+                server.Files["/update.xml"] = data.ToArray();
+                server.Files["/update.txt"] = System.Text.Encoding.ASCII.GetBytes("99.0.0.0\n" + server.Root + "update.xml\n");
+                Environment.SetEnvironmentVariable("SEARCHER_UPDATE_LOCATION", server.Root + "update.txt");
+                SavePrefs(false, true, true, new Search("Web"));
+                SearcherControl component = null;
+                try
+                {
+                    Assert.Equal(new[] { "Searcher - Update Available", "Searcher - Update Complete" }, Answer(() =>
+                    {
+                        component = Open();
+                        WaitFor(() => File.Exists(target) && !Application.OpenForms.OfType<UpdateDownloadForm>().Any());
+                    }, Click("Yes"), Click("OK")));
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("SEARCHER_UPDATE_LOCATION", "http://127.0.0.1:9/update.txt");
+                }
+                Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(target));
+                Close(component);
+            }
+            File.Delete(target);
         }
     }
 }

@@ -61,7 +61,7 @@ namespace Belravan.Dashboard.Searcher.AutoUpdate
 
 		private void download_DownloadCompleted(object sender, DownloadCompletedEventArgs e)
 		{
-			if(this.InvokeRequired)
+			if(this.InvokeRequired && !cancelled)
 			{
 				this.Invoke(new DownloadCompletedEventHandler(download_DownloadCompleted),new object[] {sender, e});
 				return;
