@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Belravan.Dashboard.Searcher.Tests
 {
-    // Each test class gets its own config folder, so SearcherPrefs.DefaultPath points into it, as the host makes it.
+    // The tests' own config folder, made as the host makes it, so that SearcherPrefs.DefaultPath points into it.
     public abstract class HostTest : IDisposable
     {
         private static readonly string config = Path.Combine(Path.GetTempPath(), "searcher-tests-" + Guid.NewGuid().ToString("N"));
@@ -52,10 +52,10 @@ namespace Belravan.Dashboard.Searcher.Tests
             return null;
         }
 
-        // Pumps messages until done() holds; fails after the time given.
-        public static void WaitFor(Func<bool> done, int seconds = 15)
+        // Pumps messages until done() holds; fails after 15 seconds.
+        public static void WaitFor(Func<bool> done)
         {
-            DateTime deadline = DateTime.Now.AddSeconds(seconds);
+            DateTime deadline = DateTime.Now.AddSeconds(15);
             while (!done())
             {
                 Assert.True(DateTime.Now < deadline, "timed out");

@@ -66,14 +66,12 @@ namespace STOPNetwork.Dashboard.Components
         {
         }
 
-        // A form of the given size beside the component, on the side with room for it.
+        // A form's location beside the component, on its right.
         public Point CalculateFormLocation(int width, int height)
         {
             Rectangle bounds = this.RectangleToScreen(this.ClientRectangle);
-            Rectangle screen = Screen.FromControl(this).WorkingArea;
-            int left = bounds.Right + width <= screen.Right ? bounds.Right : Math.Max(screen.Left, bounds.Left - width);
 
-            return new Point(left, Math.Max(screen.Top, Math.Min(bounds.Top, screen.Bottom - height)));
+            return new Point(bounds.Right, bounds.Top);
         }
     }
 }
