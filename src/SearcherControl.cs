@@ -36,6 +36,12 @@ namespace Belravan.Dashboard.Searcher
             this.CreateControls();
             this.LoadImages();
             this.PopulateComboBox();
+        }
+
+        // The update check answers on another thread, through Invoke, which needs the control's handle.
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
 
             this.CheckForUpdates();
         }
@@ -193,8 +199,8 @@ namespace Belravan.Dashboard.Searcher
                 if (result == DialogResult.Yes)
                 {
                     UpdateDownloadForm form = new UpdateDownloadForm();
-                    form.StartDownload(e.UpdateUri);
                     form.Show();
+                    form.StartDownload(e.UpdateUri);
                 }
             }
         }
