@@ -16,11 +16,8 @@ namespace STOPNetwork.Dashboard.Components.Attributes
     [AttributeUsage(AttributeTargets.Class)]
     public class ComponentIconAttribute : Attribute
     {
-        private string icon;
-
-        public ComponentIconAttribute(string icon) { this.icon = icon; }
-
-        public string Icon { get { return this.icon; } }
+        // The icon's resource name; this stand-in shows no icon.
+        public ComponentIconAttribute(string icon) { }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
