@@ -23,9 +23,9 @@ namespace Belravan.Dashboard.Searcher.AutoUpdate
         {
             this.BufferSize = 4096;
             this.Buffer = new byte[this.BufferSize];
+        }
 
         #endregion
-        }
 
         #region Properties
 

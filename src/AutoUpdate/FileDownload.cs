@@ -127,7 +127,7 @@ namespace Belravan.Dashboard.Searcher.AutoUpdate
         {
             if (this.DownloadCompleted != null)
             {
-                this.DownloadCompleted.BeginInvoke(this, e, new AsyncCallback(this.DownloadCompletedCallback), DownloadCompleted); ;
+                this.DownloadCompleted.BeginInvoke(this, e, new AsyncCallback(this.DownloadCompletedCallback), DownloadCompleted);
             }
         }
 
