@@ -180,8 +180,7 @@ namespace Belravan.Dashboard.Searcher
 			if(selectedIndex > 0 && listBoxSearches.Items.Count > 1)
 			{
 				Search move = (Search)searchData[selectedIndex-1];
-				Search move2 = (Search)searchData[selectedIndex];
-				searchData[selectedIndex-1] = move2;
+				searchData[selectedIndex-1] = searchData[selectedIndex];
 				searchData[selectedIndex] = move;
 				PopulateListBox(selectedIndex-1);
 			}
@@ -193,8 +192,7 @@ namespace Belravan.Dashboard.Searcher
 			if(selectedIndex != -1 && listBoxSearches.Items.Count > 1 && listBoxSearches.SelectedIndex != listBoxSearches.Items.Count -1)
 			{
 				Search move = (Search)searchData[selectedIndex+1];
-				Search move2 = (Search)searchData[selectedIndex];
-				searchData[selectedIndex+1] = move2;
+				searchData[selectedIndex+1] = searchData[selectedIndex];
 				searchData[selectedIndex] = move;
 				PopulateListBox(selectedIndex+1);
 			}

@@ -47,7 +47,7 @@ namespace Belravan.Dashboard.Searcher.AutoUpdate
 			}
 			catch(Exception ex)
 			{
-				Debug.WriteLine(String.Format("Seacher.AutoUpdate.UpdateChecker.download_DownloadCompleted\r\n{0}",ex.Message));
+				Debug.WriteLine(String.Format("Searcher.AutoUpdate.UpdateChecker.download_DownloadCompleted\r\n{0}",ex.Message));
 			}
 		}
 
