@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Belravan.Dashboard.Searcher.Tests
 {
-    // The jobs, run through SearcherControl in the host's window, as the host starts it.
+    // What a user does with Searcher, run through SearcherControl in the host's window, as the host starts it.
     public class SearcherControlTests : HostTest
     {
         private static SearcherControl Open()
