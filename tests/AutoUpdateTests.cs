@@ -74,6 +74,13 @@ namespace Belravan.Dashboard.Searcher.Tests
             {
                 server.Other = context =>
                 {
+                    if (context.Request.Url.AbsolutePath == "/short")
+                    {
+                        context.Response.ContentLength64 = 1000;
+                        context.Response.OutputStream.Write(new byte[10], 0, 10);
+                        context.Response.Abort();
+                        return true;
+                    }
                     if (context.Request.Url.AbsolutePath != "/chunked") return false;
                     context.Response.SendChunked = true;
                     context.Response.OutputStream.Write(new byte[] { 1 }, 0, 1);
@@ -83,6 +90,7 @@ namespace Belravan.Dashboard.Searcher.Tests
 
                 Assert.IsAssignableFrom<System.Net.WebException>(Download(new Uri(server.Root + "missing"), new MemoryStream(), new List<DownloadProgressEventArgs>()).Error);
                 Assert.IsType<NotSupportedException>(Download(new Uri(server.Root + "chunked"), new MemoryStream(), new List<DownloadProgressEventArgs>()).Error);
+                Assert.IsType<EndOfStreamException>(Download(new Uri(server.Root + "short"), new MemoryStream(), new List<DownloadProgressEventArgs>()).Error);
             }
         }
 

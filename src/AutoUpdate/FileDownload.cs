@@ -88,13 +88,18 @@ namespace Belravan.Dashboard.Searcher.AutoUpdate
                             length = downloadInfo.ReadStream.Read(downloadInfo.Buffer, 0, downloadInfo.BufferSize);
                         }
 
+                        if (length == 0)
+                        {
+                            throw new EndOfStreamException("The connection closed before the whole file was received.");
+                        }
+
                         // Write the buffer to the file
                         downloadInfo.WriteStream.Write(downloadInfo.Buffer, 0, length);
 
                         // Increment the offset
                         downloadInfo.Offset += length;
 
-                        this.OnDownloadProgressChanged(new DownloadProgressEventArgs((100 * downloadInfo.Offset) / downloadInfo.Length,
+                        this.OnDownloadProgressChanged(new DownloadProgressEventArgs((int)((100L * downloadInfo.Offset) / downloadInfo.Length),
                             downloadInfo.UserState, downloadInfo.Offset, downloadInfo.Length));
                     }
                     while (downloadInfo.Length != downloadInfo.Offset);
