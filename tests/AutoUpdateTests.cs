@@ -149,17 +149,26 @@ namespace Belravan.Dashboard.Searcher.Tests
                 {
                     slow.Show();
                     slow.StartDownload(new Uri(server.Root + "slow.xml"));
-                    // The completion after a cancel runs on a pool thread, where the test host would swallow a throw: record it.
+                    // Progress and the completion after a cancel run on pool threads, where the test host would swallow a throw: record it.
                     FileDownload download = (FileDownload)typeof(UpdateDownloadForm).GetField("download", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(slow);
+                    FieldInfo progress = typeof(FileDownload).GetField("DownloadProgressChanged", BindingFlags.NonPublic | BindingFlags.Instance);
+                    DownloadProgressEventHandler progressHandler = (DownloadProgressEventHandler)progress.GetValue(download);
+                    progress.SetValue(download, new DownloadProgressEventHandler((sender, e) =>
+                    {
+                        try { progressHandler(sender, e); }
+                        catch (Exception ex) { lock (failures) { failures.Add(ex); } }
+                    }));
                     FieldInfo completed = typeof(FileDownload).GetField("DownloadCompleted", BindingFlags.NonPublic | BindingFlags.Instance);
                     DownloadCompletedEventHandler handler = (DownloadCompletedEventHandler)completed.GetValue(download);
                     completed.SetValue(download, new DownloadCompletedEventHandler((sender, e) =>
                     {
                         try { handler(sender, e); }
-                        catch (Exception ex) { failures.Add(ex); }
+                        catch (Exception ex) { lock (failures) { failures.Add(ex); } }
                     }));
                     HostTest.WaitFor(() => HostTest.Find<ProgressBar>(slow).Value > 0);
                     HostTest.Find<Button>(slow, "Cancel").PerformClick();
+                    // A read that ends as Cancel is pressed still reports its progress.
+                    typeof(FileDownload).GetMethod("OnDownloadProgressChanged", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(download, new object[] { new DownloadProgressEventArgs(50, null, 500000, 1000000) });
                     HostTest.WaitFor(() => clientGone);
                     DateTime settled = DateTime.Now.AddSeconds(1);
                     HostTest.WaitFor(() => DateTime.Now > settled);

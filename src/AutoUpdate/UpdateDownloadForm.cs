@@ -50,13 +50,16 @@ namespace Belravan.Dashboard.Searcher.AutoUpdate
 
 		private void download_DownloadProgressChanged(object sender, DownloadProgressEventArgs e)
 		{
-			if(this.InvokeRequired)
+			if(this.InvokeRequired && !cancelled)
 			{
 				this.Invoke(new DownloadProgressEventHandler(download_DownloadProgressChanged),new object[] {sender, e});
 				return;
 			}
-			progressBarPercentageCompleted.Maximum = e.TotalBytesToReceive;
-			progressBarPercentageCompleted.Value = e.BytesReceived;
+			if(!cancelled)
+			{
+				progressBarPercentageCompleted.Maximum = e.TotalBytesToReceive;
+				progressBarPercentageCompleted.Value = e.BytesReceived;
+			}
 		}
 
 		private void download_DownloadCompleted(object sender, DownloadCompletedEventArgs e)
