@@ -163,6 +163,7 @@ namespace Belravan.Dashboard.Searcher
                 this.buttonGo.Images = new Bitmap[3] { buttons.Clone(new Rectangle(0, 0, 20, 20), buttons.PixelFormat),
                                                    buttons.Clone(new Rectangle(20, 0, 20, 20), buttons.PixelFormat),
                                                    buttons.Clone(new Rectangle(40, 0, 20, 20), buttons.PixelFormat)};
+                buttons.Dispose();
                 imageStream.Close();
             }
             finally

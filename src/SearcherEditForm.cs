@@ -37,7 +37,10 @@ namespace Belravan.Dashboard.Searcher
             this.buttonCancel = new Button();
 
             Stream imageStream = Assembly.GetExecutingAssembly().GetManifestResourceStream("Belravan.Dashboard.Searcher.Search.png");
-            this.bitmapSearch = new Bitmap(imageStream);
+            using (Bitmap image = new Bitmap(imageStream))
+            {
+                this.bitmapSearch = new Bitmap(image);
+            }
             imageStream.Close();
 
             this.labelDescription.Location = new Point(52, 13);
@@ -154,6 +157,16 @@ namespace Belravan.Dashboard.Searcher
                 this.editSearch.UrlPart1 = this.textBoxUrlPart1.Text;
                 this.editSearch.UrlPart2 = this.textBoxUrlPart2.Text;
             }
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                this.bitmapSearch.Dispose();
+            }
+
+            base.Dispose(disposing);
         }
     }
 }
