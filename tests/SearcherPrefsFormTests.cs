@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Belravan.Dashboard.Searcher.Tests
 {
-    public class SearcherPrefsFormTests
+    public class SearcherPrefsFormTests : HostTest
     {
         [Fact]
         public void MoveDeleteAndEdit_KeepTheSelectionAndButtonsInStep()
